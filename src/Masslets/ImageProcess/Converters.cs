@@ -78,14 +78,21 @@ namespace Masslets.ImageProcess
     }
     public static Image dataToImage(int width, int height, int lpdata)
     {
-      Image ret = new Bitmap(width, height, PixelFormat.Format24bppRgb);
+      Bitmap ret = new Bitmap(width, height, PixelFormat.Format24bppRgb);
+      BitmapData bits = ret.LockBits(new Rectangle(0, 0, width, height), ImageLockMode.WriteOnly, PixelFormat.Format24bppRgb);
+      Byte[] data = new Byte[bits.Stride * height];
+      Copy(lpdata, data);
+      Marshal.Copy(data, 0, bits.Scan0, data.Length);
+      ret.UnlockBits(bits);
       return ret;
     }
 
     public static Byte[] imageToJpegByteArray(Image imageIn, long qulity)
     {
       MemoryStream ms = new MemoryStream();
-      imageIn.Save(ms, ImageFormat.Jpeg);
+      EncoderParameters parameters = new EncoderParameters(1);
+      parameters.Param[0] = new EncoderParameter(Encoder.Quality, qulity);
+      imageIn.Save(ms, Array.Find(ImageCodecInfo.GetImageEncoders(), c => c.FormatID == ImageFormat.Jpeg.Guid), parameters);
       return ms.ToArray();
     }
     public static Image StretchImage(Image imageIn, int width, int height)
@@ -104,8 +111,8 @@ namespace Masslets.ImageProcess
     public int mdata;
     public UDPMSG(IPAddress ip, byte[] dt)
     {
-      IPAddr = 0;
-      mdata = 0;
+      IPAddr = BitConverter.ToInt32(ip.GetAddressBytes(), 0);
+      mdata = BitConverter.ToInt32(dt, 0);
     }
   }
 
