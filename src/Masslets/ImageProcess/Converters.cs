@@ -73,8 +73,7 @@ namespace Masslets.ImageProcess
     public static Image byteArrayToImage(Byte[] byteArrayIn)
     {
       MemoryStream ms = new MemoryStream(byteArrayIn);
-      Image returnImage = new Bitmap(ms);
-      return returnImage;
+      return new Bitmap(ms);
     }
     public static Image dataToImage(int width, int height, int lpdata)
     {
